@@ -78,6 +78,7 @@ namespace ImageSpotDiff.Properties
                     writer.WriteElementString("Version", string.Format("{0}", App.VerInfo.VersionNum));
 
                     writer.WriteElementString("MainWindow", this.MainWindow);
+                    writer.WriteElementString("FolderPath", this.FolderPath);
                     writer.WriteElementString("ImageFile1", this.ImageFile1 ?? "");
                     writer.WriteElementString("ImageFile2", this.ImageFile2 ?? "");
                     // Two decimals are written, for example 1.0 becomes "1.00". The current
@@ -204,6 +205,9 @@ namespace ImageSpotDiff.Properties
                         break;
                     case "MainWindow":
                         this.MainWindow = Libs.CheckValue(reader.ReadString(), this.MainWindow);
+                        break;
+                    case "FolderPath":
+                        this.FolderPath = Libs.CheckValue(reader.ReadString(), this.FolderPath);
                         break;
                     case "ImageFile1":
                         this.ImageFile1 = Libs.CheckValue(reader.ReadString(), this.ImageFile1);
