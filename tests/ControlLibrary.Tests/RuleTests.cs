@@ -50,11 +50,14 @@ public class RuleTests
         MruManage mru = new(true);
 
         mru.Initialize(work, 3, false);
-        foreach (string file in new[] { "/p/1.png", "/p/2.png", "/p/3.png", "/P/1.PNG", "/p/4.png", sample })
+        foreach (string file in new[] { "/p/1.png", "/p/2.png", "/P/1.PNG", sample })
         {
             mru.Update(file);
         }
-        Assert.Equal(["/p/4.png", "/P/1.PNG", "/p/3.png"], mru.List.Select(m => m.file));
+        Assert.Equal(["/P/1.PNG", "/p/2.png"], mru.List.Select(m => m.file));
+        mru.Update("/p/3.png");
+        mru.Update("/p/4.png");
+        Assert.Equal(["/p/4.png", "/p/3.png", "/P/1.PNG"], mru.List.Select(m => m.file));
 
         mru.Initialize(work, 3, false);
         Assert.Equal(0, mru.Count);
