@@ -230,7 +230,7 @@ public partial class MainWindow : Window
             System.IO.FileInfo fi = new(file);
             return string.Format("{0}\n{1}\n{2}\n", fi.FullName,
                 string.Format("Date:{0: yyyy/MM/dd}", fi.LastWriteTime),
-                string.Format("Size: {0:#,0} Byte", fi.Length)) + string.Format("{0:F0}{1}{2:F0} Pixel {3} bpp", img.Width, '×', img.Height, img.Format.BitsPerPixel);
+                string.Format("Size: {0:#,0} Byte", fi.Length)) + string.Format("{0:F0}{1}{2:F0} Pixel {3} bpp", img.PixelWidth, '×', img.PixelHeight, img.Format.BitsPerPixel);
         }
         if (!File.Exists(file))
         {
