@@ -529,6 +529,8 @@ public partial class MainWindow : Window
             return;
         }
         SystemMenu.PlacementTarget = this;
+        SystemMenu.Placement = PlacementMode.Custom;
+        SystemMenu.CustomPopupPlacementCallback = placePopup;
         bool isMaximum = WindowState.Maximized == WindowState;
         ((MenuItem)SystemMenu.Items[0]).IsEnabled = isMaximum;      // 元に戻す
         ((MenuItem)SystemMenu.Items[1]).IsEnabled = !isMaximum;     // 移動
