@@ -213,7 +213,7 @@ public partial class MainWindow : Window
     BitmapImage GetImage(string file)
     {
         BitmapImage bi = new();
-        FileStream fs = File.OpenRead(file);
+        using FileStream fs = File.OpenRead(file);
         bi.BeginInit();
         // OnLoad decodes the whole image during EndInit. That lets the stream be closed right
         // after, and the file is not held open.

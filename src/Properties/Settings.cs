@@ -133,6 +133,8 @@ namespace ImageSpotDiff.Properties
 
             try
             {
+                // A failed sample copy is ignored here, so the settings below are still read.
+                try
                 {
                     // The first command-line argument is the executable path, so the sample images
                     // come from the program folder.
@@ -147,6 +149,9 @@ namespace ImageSpotDiff.Properties
                     {
                         File.Copy(Path.Combine(strPath, "ImageSpot2.gif"), this.ImageSpot2, true);
                     }
+                }
+                catch
+                {
                 }
 
                 using (XmlReader reader = XmlReader.Create(strFullPath))
@@ -164,9 +169,8 @@ namespace ImageSpotDiff.Properties
             }
             catch
             {
-                // Any failure, such as a missing settings file, malformed XML or a failed sample
-                // copy, leaves the values read so far and skips the version check. Because the
-                // copy runs first, a copy failure means no settings are read at all.
+                // Any failure, such as a missing settings file or malformed XML, leaves the values
+                // read so far and skips the version check.
                 return;
             }
 
