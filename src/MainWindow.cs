@@ -483,15 +483,15 @@ public partial class MainWindow : Window
 
     #region ContextMenu
     private void Restores_Click(object sender, RoutedEventArgs e)
-        => _ = Win32API.SendMessage(Handle, Win32API.WM_SYSCOMMAND, (nint)Win32API.SC_RESTORE, IntPtr.Zero);
+        => _ = Win32API.SendMessage(Handle, Win32API.WM_SYSCOMMAND, Win32API.SC_RESTORE, IntPtr.Zero);
     private void Move_Click(object sender, RoutedEventArgs e)
-        => _ = Win32API.SendMessage(Handle, Win32API.WM_SYSCOMMAND, (nint)Win32API.SC_MOVE, IntPtr.Zero);
+        => _ = Win32API.SendMessage(Handle, Win32API.WM_SYSCOMMAND, Win32API.SC_MOVE, IntPtr.Zero);
     private void Size_Click(object sender, RoutedEventArgs e)
-        => _ = Win32API.SendMessage(Handle, Win32API.WM_SYSCOMMAND, (nint)Win32API.SC_SIZE, IntPtr.Zero);
+        => _ = Win32API.SendMessage(Handle, Win32API.WM_SYSCOMMAND, Win32API.SC_SIZE, IntPtr.Zero);
     private void Minimum_Click(object sender, RoutedEventArgs e)
-        => _ = Win32API.SendMessage(Handle, Win32API.WM_SYSCOMMAND, (nint)Win32API.SC_MINIMIZE, IntPtr.Zero);   // 最小化
+        => _ = Win32API.SendMessage(Handle, Win32API.WM_SYSCOMMAND, Win32API.SC_MINIMIZE, IntPtr.Zero);   // 最小化
     private void Maximum_Click(object sender, RoutedEventArgs e)
-        => _ = Win32API.SendMessage(Handle, Win32API.WM_SYSCOMMAND, (nint)Win32API.SC_MAXIMIZE, IntPtr.Zero);   // 最大化
+        => _ = Win32API.SendMessage(Handle, Win32API.WM_SYSCOMMAND, Win32API.SC_MAXIMIZE, IntPtr.Zero);   // 最大化
     private void Openfile_Click(object sender, RoutedEventArgs e) => OpenFile();                                   // ファイルオープン
     private void MRUFile_Click(object sender, RoutedEventArgs e)
     {
