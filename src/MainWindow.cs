@@ -220,7 +220,6 @@ public partial class MainWindow : Window
         bi.CacheOption = BitmapCacheOption.OnLoad;
         bi.StreamSource = fs;
         bi.EndInit();
-        fs.Close();
         return bi;
     }
     void Display(string file)
@@ -256,8 +255,7 @@ public partial class MainWindow : Window
             {
                 BitmapImage bitmapImage = GetImage(file);
                 MyImage1.Source = bitmapImage;
-                string tip = Tip(bitmapImage);
-                MyImage1.Tag = MyImage1.ToolTip = tip;
+                MyImage1.Tag = MyImage1.ToolTip = Tip(bitmapImage);
                 // Loading alternates panes. After a left load the next file goes to the right, and
                 // after a right load it goes back to the left.
                 _activeLeft = false;
@@ -267,8 +265,7 @@ public partial class MainWindow : Window
             {
                 BitmapImage bitmapImage = GetImage(file);
                 MyImage2.Source = bitmapImage;
-                string tip = Tip(bitmapImage);
-                MyImage2.Tag = MyImage2.ToolTip = tip;
+                MyImage2.Tag = MyImage2.ToolTip = Tip(bitmapImage);
                 _activeLeft = true;
                 // Comparison becomes possible once a right-hand image has been loaded.
                 chkCmp.IsEnabled = true;
@@ -515,9 +512,7 @@ public partial class MainWindow : Window
     public CustomPopupPlacement[] placePopup(Size popupSize, Size targetSize, Point offset)
     {
         /* 今回のウインドウは左上固定とする */
-        CustomPopupPlacement placement1 = new(new Point(0.0, 0.0), PopupPrimaryAxis.Vertical);
-        CustomPopupPlacement[] ttplaces = [placement1,];
-        return ttplaces;
+        return [new(new Point(0.0, 0.0), PopupPrimaryAxis.Vertical)];
     }
     /// <summary>
     /// ContextMenu開始位置設定
